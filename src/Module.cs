@@ -1,0 +1,115 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+using Microsoft.XLANGs.RuntimeTypes;
+
+using LPCWSTR = System.UInt16;
+using ULong = System.UInt32;
+using DWORD = System.UInt32;
+
+/// <summary>
+/// Native allocation, string and C++ exception helpers bound to unmanaged code, plus handle
+/// plumbing between native wrappers and managed metadata.
+/// </summary>
+internal unsafe class Module
+{
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    extern public static void* @new(DWORD p0);
+    
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    extern public static void delete(void* p0);
+    
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    extern public static void __CxxUnregisterExceptionObject(void* p0, int p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    extern public static int __CxxRegisterExceptionObject(void* p0, void* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    extern public static int __CxxQueryExceptionSize();
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    extern public static int __CxxDetectRethrow(void* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    extern public static int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    extern public static LPCWSTR* wcscpy(LPCWSTR* p0, LPCWSTR* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    extern public static ULong wcslen(LPCWSTR* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    extern public static int y(void* p0, DWORD p1, void* p2);
+
+    public static void ShutdownAppDomain(CompilerMetaDataInfoWrapper* wrapper)
+    {
+        // Collecting and draining finalizers before stopping the domain lets finalizers that still
+        // reach into it run while it is alive; the second pass clears what the stop left behind.
+        GC.Collect();
+
+        GC.WaitForPendingFinalizers();
+
+        // The handle slot read here sits 4 bytes past the wrapper pointer passed in, unlike
+        // Attach, Release and GetMetaDataInfo, which use offset 0.
+        Module.GetMetaDataInfo(((CompilerMetaDataInfoWrapper*)(((byte*)wrapper) + 4))).StopAppDomain();
+
+        GC.Collect();
+
+        GC.WaitForPendingFinalizers();
+    }
+
+    [SpecialName]
+    public static CompilerMetaDataInfoWrapper* Attach(CompilerMetaDataInfoWrapper* wrapper, CompilerMetaDataInfo info)
+    {
+        IntPtr pointer;
+        GCHandle handle;
+
+        // A normal handle keeps info alive and reachable from native code until Release frees it.
+        handle = GCHandle.Alloc(info);
+        pointer = (IntPtr)handle;
+
+        *((int*)wrapper) = pointer.ToInt32();
+
+        return wrapper;
+    }
+
+    public static void Release(CompilerMetaDataInfoWrapper* wrapper)
+    {
+        GCHandle handle;
+        IntPtr pointer;
+
+        pointer = new IntPtr(*((int*)wrapper));
+        handle = (GCHandle)pointer;
+
+        // Freeing twice, or freeing a zeroed slot, is invalid; zeroing below marks the wrapper as
+        // released.
+        handle.Free();
+
+        *((int*)wrapper) = 0;
+    }
+
+    public static CompilerMetaDataInfo GetMetaDataInfo(CompilerMetaDataInfoWrapper* wrapper)
+    {
+        GCHandle handle;
+        IntPtr pointer;
+
+        pointer = new IntPtr(*((int*)wrapper));
+        handle = (GCHandle)pointer;
+
+        // Valid only between Attach and Release.
+        return (CompilerMetaDataInfo)handle.Target;
+    }
+}
