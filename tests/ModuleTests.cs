@@ -1,0 +1,21 @@
+using System;
+using Microsoft.XLANGs.RuntimeTypes;
+using Xunit;
+
+public unsafe class ModuleTests
+{
+    [Fact]
+    public void AttachKeepsInfoUntilRelease()
+    {
+        CompilerMetaDataInfoWrapper wrapper;
+        CompilerMetaDataInfoWrapper* pointer = &wrapper;
+        CompilerMetaDataInfo info = new CompilerMetaDataInfo(AppDomain.CurrentDomain);
+
+        Module.Attach(pointer, info);
+        Assert.Same(info, Module.GetMetaDataInfo(pointer));
+
+        Module.Release(pointer);
+        Assert.Equal(0, *(int*)pointer);
+        Assert.Throws<InvalidOperationException>(() => Module.GetMetaDataInfo(pointer));
+    }
+}
