@@ -62,9 +62,7 @@ internal unsafe class Module
 
         GC.WaitForPendingFinalizers();
 
-        // The handle slot read here sits 4 bytes past the wrapper pointer passed in, unlike
-        // Attach, Release and GetMetaDataInfo, which use offset 0.
-        Module.GetMetaDataInfo(((CompilerMetaDataInfoWrapper*)(((byte*)wrapper) + 4))).StopAppDomain();
+        Module.GetMetaDataInfo(wrapper).StopAppDomain();
 
         GC.Collect();
 

@@ -18,4 +18,16 @@ public unsafe class ModuleTests
         Assert.Equal(0, *(int*)pointer);
         Assert.Throws<InvalidOperationException>(() => Module.GetMetaDataInfo(pointer));
     }
+
+    [Fact]
+    public void ShutdownAppDomainUnloadsTheAttachedInfosDomain()
+    {
+        CompilerMetaDataInfoWrapper wrapper;
+        AppDomain domain = AppDomain.CreateDomain("metadata");
+
+        Module.Attach(&wrapper, new CompilerMetaDataInfo(domain));
+        Module.ShutdownAppDomain(&wrapper);
+
+        Assert.Throws<AppDomainUnloadedException>(() => domain.FriendlyName);
+    }
 }
