@@ -14,38 +14,47 @@ using DWORD = System.UInt32;
 /// </summary>
 internal unsafe class Module
 {
+    [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     extern public static void* @new(DWORD p0);
     
+    [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     extern public static void delete(void* p0);
     
+    [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     extern public static void __CxxUnregisterExceptionObject(void* p0, int p1);
 
+    [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     extern public static int __CxxRegisterExceptionObject(void* p0, void* p1);
 
+    [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     extern public static int __CxxQueryExceptionSize();
 
+    [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     extern public static int __CxxDetectRethrow(void* p0);
 
+    [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     extern public static int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
+    [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     extern public static LPCWSTR* wcscpy(LPCWSTR* p0, LPCWSTR* p1);
 
+    [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     extern public static ULong wcslen(LPCWSTR* p0);

@@ -30,4 +30,19 @@ public unsafe class ModuleTests
 
         Assert.Throws<AppDomainUnloadedException>(() => domain.FriendlyName);
     }
+
+    [Fact]
+    public void WcscpyCopiesIntoMemoryFromNew()
+    {
+        fixed (char* text = "metadata")
+        {
+            ushort* copy = (ushort*)Module.@new(18);
+
+            Module.wcscpy(copy, (ushort*)text);
+            Assert.Equal("metadata", new string((char*)copy));
+            Assert.Equal(8u, Module.wcslen(copy));
+
+            Module.delete(copy);
+        }
+    }
 }
