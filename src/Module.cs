@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using Microsoft.XLANGs.RuntimeTypes;
 
-using LPCWSTR = System.UInt16;
+using WCHAR = System.UInt16;
 using ULong = System.UInt32;
 using DWORD = System.UInt32;
 
@@ -52,12 +52,12 @@ internal unsafe class Module
     [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    extern public static LPCWSTR* wcscpy(LPCWSTR* p0, LPCWSTR* p1);
+    extern public static WCHAR* wcscpy(WCHAR* p0, WCHAR* p1);
 
     [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    extern public static ULong wcslen(LPCWSTR* p0);
+    extern public static ULong wcslen(WCHAR* p0);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
