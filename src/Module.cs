@@ -17,12 +17,12 @@ internal unsafe class Module
     [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    extern public static void* @new(DWORD p0);
+    extern public static void* @new(DWORD size);
     
     [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    extern public static void delete(void* p0);
+    extern public static void delete(void* pointer);
     
     [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -52,12 +52,12 @@ internal unsafe class Module
     [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    extern public static WCHAR* wcscpy(WCHAR* p0, WCHAR* p1);
+    extern public static WCHAR* wcscpy(WCHAR* destination, WCHAR* source);
 
     [DllImport("crt")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    extern public static ULong wcslen(WCHAR* p0);
+    extern public static ULong wcslen(WCHAR* text);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
